@@ -176,9 +176,17 @@ namespace LanbeRel.Menu
                 if (rb.IsChecked == true)
                 {
                     staticData.carId = int.Parse(rb.Name.Split('_')[1]);
-                    CarFactory carFactory;
-                    carFactory = new CarFactory();
-                    txtCar.Text = carFactory.Get(staticData.carId).fldRegistration;
+                    // "ingen valgt" (rb_0) has no car, so it clears the car as the constructor does.
+                    if (staticData.carId > 0)
+                    {
+                        CarFactory carFactory;
+                        carFactory = new CarFactory();
+                        txtCar.Text = carFactory.Get(staticData.carId).fldRegistration;
+                    }
+                    else
+                    {
+                        txtCar.Text = "";
+                    }
                 }
             }
         }

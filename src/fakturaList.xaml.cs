@@ -215,9 +215,9 @@ namespace LanbeRel.Menu
                 
                 // A missing PDF is skipped but still counted, so the progress bar always reaches
                 // 100%.
-                if (File.Exists(GetDropBoxPath() + "\\Nordlys\\Faktura\\" + tblFaktura.fldFaktura))
+                if (File.Exists(GetDropBoxPath() + "\\E&P\\Faktura\\" + tblFaktura.fldFaktura))
                 {
-                    viewer.LoadFromFile(GetDropBoxPath() + "\\Nordlys\\Faktura\\" + tblFaktura.fldFaktura);
+                    viewer.LoadFromFile(GetDropBoxPath() + "\\E&P\\Faktura\\" + tblFaktura.fldFaktura);
                     viewer.PrintDialog = (PrintDialog)dialog;
                     dialog.PrintDocument(viewer.PrintDocument.DocumentPaginator, "Print Document");
                 }
@@ -260,9 +260,9 @@ namespace LanbeRel.Menu
                 if (selectedItem.Id > 0)
                 {
                     Repo<tblFaktura> fac = new Repo<tblFaktura>();
-                    // fldFaktura is the file name inside Nordlys\Faktura under the shared folder.
+                    // fldFaktura is the file name inside E&P\Faktura under the shared folder.
                     // Starting a file path opens it with the system's default PDF program.
-                    string FilePath = GetDropBoxPath() + "\\Nordlys\\Faktura\\" +fac.Get(selectedItem.Id).fldFaktura;
+                    string FilePath = GetDropBoxPath() + "\\E&P\\Faktura\\" +fac.Get(selectedItem.Id).fldFaktura;
                     if (File.Exists(FilePath))
                     {
                         Process pdfProcess = new Process();
@@ -307,7 +307,7 @@ namespace LanbeRel.Menu
             {
                 // The PDF is deleted before the record. File.Delete does not throw when the file
                 // is already gone.
-                File.Delete(GetDropBoxPath() + "\\Nordlys\\Faktura\\" + list.First().fldFaktura);
+                File.Delete(GetDropBoxPath() + "\\E&P\\Faktura\\" + list.First().fldFaktura);
                 fac.Delete(list.First().fldId);
             }
         }
