@@ -2,6 +2,7 @@ using iTextSharp.text.pdf;
 using iTextSharp.tool.xml;
 using Repository;
 using System;
+using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Net;
@@ -160,6 +161,8 @@ namespace LanbeRel.Menu
 
         private void btnBack_Click(object sender, RoutedEventArgs e)
         {
+            // As in btnStepBack_Click, so the next customer's invoice does not start with this car.
+            staticData.carId = 0;
             Switcher.Switch(new MainMenu());
         }
 
@@ -253,7 +256,7 @@ namespace LanbeRel.Menu
             }
 
             // XMLWorker parses this as XHTML, so every tag opened in this builder must also be
-            // closed.
+            // closed, and text from the customer, car and lines is encoded with HtmlEncode.
             sbHTML.Append("<table align=\"center\" width=\"100%\" cellspacing=\"0\" cellpadding=\"0\">");
             sbHTML.Append("<tr>");
             sbHTML.Append("<td colspan=\"4\" height=\"30\">&nbsp;</td>");
@@ -262,11 +265,11 @@ namespace LanbeRel.Menu
             sbHTML.Append("<td width=\"50\"></td>");
             sbHTML.Append("<td width=\"360\" height=\"200\" valign=\"top\">");
             sbHTML.Append("<table cellspacing=\"0\" cellpadding=\"0\">");
-            sbHTML.Append("<tr><td><font size=\"4\" face=\"Calibri\"> " + "Navn: " + kunde.fldName + " </font></td></tr>");
-            sbHTML.Append("<tr><td><font size=\"4\" face=\"Calibri\"> " + "Adresse: " + kunde.fldAddress + " </font></td></tr>");
-            sbHTML.Append("<tr><td><font size=\"4\" face=\"Calibri\"> " + "Post.nr By: " + kunde.fldPostalCity + " </font></td></tr>");
-            sbHTML.Append("<tr><td><font size=\"4\" face=\"Calibri\"> " + "Mail: " + kunde.fldEmail + " </font></td></tr>");
-            sbHTML.Append("<tr><td><font size=\"4\" face=\"Calibri\"> " + "Tlf: " + kunde.fldPhone + " </font></td></tr>");
+            sbHTML.Append("<tr><td><font size=\"4\" face=\"Calibri\"> " + "Navn: " + WebUtility.HtmlEncode(kunde.fldName) + " </font></td></tr>");
+            sbHTML.Append("<tr><td><font size=\"4\" face=\"Calibri\"> " + "Adresse: " + WebUtility.HtmlEncode(kunde.fldAddress) + " </font></td></tr>");
+            sbHTML.Append("<tr><td><font size=\"4\" face=\"Calibri\"> " + "Post.nr By: " + WebUtility.HtmlEncode(kunde.fldPostalCity) + " </font></td></tr>");
+            sbHTML.Append("<tr><td><font size=\"4\" face=\"Calibri\"> " + "Mail: " + WebUtility.HtmlEncode(kunde.fldEmail) + " </font></td></tr>");
+            sbHTML.Append("<tr><td><font size=\"4\" face=\"Calibri\"> " + "Tlf: " + WebUtility.HtmlEncode(kunde.fldPhone) + " </font></td></tr>");
             sbHTML.Append("</table>");
             sbHTML.Append("</td>");
             sbHTML.Append("<td valign=\"top\">");
@@ -311,8 +314,8 @@ namespace LanbeRel.Menu
             sbHTML.Append("<td width=\"26\"></td>");
             if (staticData.carId > 0)
             {
-                sbHTML.Append("<td align=\"center\"><font size=\"4\" face=\"Calibri\"> " + bil.fldCarModel + " </font></td>");
-                sbHTML.Append("<td align=\"center\"><font size=\"4\" face=\"Calibri\"> " + bil.fldRegistration + " </font></td>");
+                sbHTML.Append("<td align=\"center\"><font size=\"4\" face=\"Calibri\"> " + WebUtility.HtmlEncode(bil.fldCarModel) + " </font></td>");
+                sbHTML.Append("<td align=\"center\"><font size=\"4\" face=\"Calibri\"> " + WebUtility.HtmlEncode(bil.fldRegistration) + " </font></td>");
             }
             else
             {
@@ -353,7 +356,7 @@ namespace LanbeRel.Menu
                         sbHTML.Append("<tr>");
                     }
                     sbHTML.Append("<td></td>");
-                    sbHTML.Append("<td><font size=\"4\" face=\"Calibri\"> " + produkt.Produkt + " </font></td>");
+                    sbHTML.Append("<td><font size=\"4\" face=\"Calibri\"> " + WebUtility.HtmlEncode(produkt.Produkt) + " </font></td>");
                     sbHTML.Append("<td align=\"center\"><font size=\"4\" face=\"Calibri\"> " + produkt.Number + " </font></td>");
                     sbHTML.Append("<td align=\"right\"><font size=\"4\" face=\"Calibri\"> " + produkt.Price + " kr.  </font></td>");
                     sbHTML.Append("<td align=\"right\"><font size=\"4\" face=\"Calibri\">" + (Convert.ToSingle(produkt.Price.Replace('.', ','), new CultureInfo("da-DK")) * Convert.ToSingle(produkt.Number.Replace('.', ','), new CultureInfo("da-DK"))).ToString("0.00") + " kr.</font></td>");
@@ -442,7 +445,7 @@ namespace LanbeRel.Menu
             sbHTML.Append("<tr>");
             sbHTML.Append("<td></td>");
             sbHTML.Append("<td align=\"center\"><font size=\"4\" face=\"Calibri\"> moms </font></td>");
-            sbHTML.Append("<td><font size=\"4\" face=\"Calibri\"> 0,25 %</font></td>");
+            sbHTML.Append("<td><font size=\"4\" face=\"Calibri\"> 25 %</font></td>");
             // VAT is 25% of the subtotal: 250,00 gives 62,50 VAT and a total of 312,50.
             sbHTML.Append("<td align=\"right\"><font size=\"4\" face=\"Calibri\"> " + (totalPrice * 0.25).ToString("0.00") + " kr.</font></td>");
             sbHTML.Append("</tr>");
@@ -543,7 +546,7 @@ namespace LanbeRel.Menu
             string localAppData2 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
             // host.db is looked for under roaming AppData first, then local AppData. The method
-            // returns null when neither exists.
+            // returns the Documents folder when neither exists.
             string dropboxDataFile = System.IO.Path.Combine(localAppData, @"Dropbox\host.db");
 
             if (!File.Exists(dropboxDataFile))
@@ -552,7 +555,7 @@ namespace LanbeRel.Menu
             }
 
             if (!File.Exists(dropboxDataFile))
-                return null;
+                return Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
 
             byte[] dropboxPathByteArray;
             string dropboxPath;
@@ -626,6 +629,11 @@ namespace LanbeRel.Menu
                 {
                     lblChooseError.Content = "Ikke gyldig email";
                 }
+                catch (SmtpException)
+                {
+                    // The popup closes below, so a failed send is told in a message box.
+                    MessageBox.Show("Mailen kunne ikke sendes.");
+                }
             }
             
             PopupChoose.IsOpen = false;
@@ -648,7 +656,8 @@ namespace LanbeRel.Menu
                 client.EnableSsl = true;
                 client.DeliveryMethod = SmtpDeliveryMethod.Network;
                 client.UseDefaultCredentials = false;
-                client.Credentials = new NetworkCredential("faktura@vaerksted.example", "SMTP_PASSWORD");
+                // The password is kept in the program's settings (SmtpPassword in LanbeRel.exe.config).
+                client.Credentials = new NetworkCredential("faktura@vaerksted.example", ConfigurationManager.AppSettings["SmtpPassword"]);
 
                 MailMessage message = new MailMessage(fromAdresse, toAdresse);
 
@@ -660,13 +669,20 @@ namespace LanbeRel.Menu
                 message.Body = body;
                 message.IsBodyHtml = true;
                 message.BodyEncoding = Encoding.GetEncoding("utf-8");
-                client.Send(message);
+                try
+                {
+                    client.Send(message);
+                }
+                finally
+                {
+                    // The stream has to stay open until Send has read the attachment, so it is
+                    // closed only here, with the message and the client, also when Send throws.
+                    reader.Close();
+                    message.Dispose();
+                    client.Dispose();
+                }
                 lblChooseError.Content = "";
                 txtChooseMail.Text = "";
-
-                // The stream has to stay open until Send has read the attachment, so it is closed
-                // only here.
-                reader.Close();
         }
     }
 }

@@ -191,11 +191,11 @@ namespace LanbeRel.Menu
                 dbPath = Path.Combine(LocalAppFolder, "Dropbox\\host.db");
                 if (File.Exists(dbPath) == false)
                 {
-                    return null;
+                    return Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
                 }
             }
             // The second line of host.db holds the folder path as Base64 of UTF-8 text. Returns
-            // null when host.db exists in neither AppData folder.
+            // the Documents folder, as Faktura does, when host.db exists in neither AppData folder.
             byte[] data = Convert.FromBase64String(File.ReadAllLines(dbPath)[1]);
             string path = Encoding.UTF8.GetString(data);
             return path;
@@ -314,6 +314,8 @@ namespace LanbeRel.Menu
 
         private void btnSearch_Click(object sender, RoutedEventArgs e)
         {
+            // A new search starts on its first page.
+            page = 1;
             FillList(txtSearch.Text);
         }
 
