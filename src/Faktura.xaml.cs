@@ -542,16 +542,16 @@ namespace LanbeRel.Menu
 
         private string GetDropBoxPath()
         {
-            string localAppData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            string localAppData2 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            string roamingAppData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            string localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
             // host.db is looked for under roaming AppData first, then local AppData. The method
             // returns the Documents folder when neither exists.
-            string dropboxDataFile = System.IO.Path.Combine(localAppData, @"Dropbox\host.db");
+            string dropboxDataFile = System.IO.Path.Combine(roamingAppData, @"Dropbox\host.db");
 
             if (!File.Exists(dropboxDataFile))
             {
-                dropboxDataFile = System.IO.Path.Combine(localAppData2, @"Dropbox\host.db");
+                dropboxDataFile = System.IO.Path.Combine(localAppData, @"Dropbox\host.db");
             }
 
             if (!File.Exists(dropboxDataFile))

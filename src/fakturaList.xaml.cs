@@ -182,10 +182,10 @@ namespace LanbeRel.Menu
 
         private string GetDropBoxPath()
         {
-            string PersonalFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            string RoamingAppFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             string LocalAppFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             string dbPath;
-            dbPath = Path.Combine(PersonalFolder, "Dropbox\\host.db");
+            dbPath = Path.Combine(RoamingAppFolder, "Dropbox\\host.db");
             if (File.Exists(dbPath) == false)
             {
                 dbPath = Path.Combine(LocalAppFolder, "Dropbox\\host.db");
