@@ -66,26 +66,26 @@ namespace LanbeRel.Menu
             }
 
             // "ingen valgt" is added last and checked, so by default no car is chosen.
-            RadioButton rb2 = new RadioButton();
-            rb2.Name = "rb_0";
-            rb2.Content = "ingen valgt";
-            rb2.GroupName = "cars";
-            rb2.IsChecked = true;
-            rb2.Margin = new Thickness(0,0,10,0);
-            stackRadioButtons.Children.Add(rb2);
+            RadioButton rbNone = new RadioButton();
+            rbNone.Name = "rb_0";
+            rbNone.Content = "ingen valgt";
+            rbNone.GroupName = "cars";
+            rbNone.IsChecked = true;
+            rbNone.Margin = new Thickness(0,0,10,0);
+            stackRadioButtons.Children.Add(rbNone);
 
             ComboPayment.Items.Clear();
-            ComboBoxItem cbi2 = new ComboBoxItem();
+            ComboBoxItem paymentItem = new ComboBoxItem();
             // The tags "0" and "1" come back through SelectedValuePath="Tag" and are stored as
             // fldPayment.
-            cbi2.Tag = "0";
-            cbi2.Content = "Ikke Betalt";
-            ComboPayment.Items.Add(cbi2);
+            paymentItem.Tag = "0";
+            paymentItem.Content = "Ikke Betalt";
+            ComboPayment.Items.Add(paymentItem);
 
-            cbi2 = new ComboBoxItem();
-            cbi2.Tag = "1";
-            cbi2.Content = "Betalt";
-            ComboPayment.Items.Add(cbi2);
+            paymentItem = new ComboBoxItem();
+            paymentItem.Tag = "1";
+            paymentItem.Content = "Betalt";
+            ComboPayment.Items.Add(paymentItem);
 
             ComboPayment.SelectedIndex = 0;
 
@@ -507,10 +507,10 @@ namespace LanbeRel.Menu
             doc.Open();
             // The logo must exist under Grafik in the application folder; GetInstance throws if it
             // is missing. It is added before the HTML so it prints at the top.
-            iTextSharp.text.Image dokument = iTextSharp.text.Image.GetInstance(AppDomain.CurrentDomain.BaseDirectory + "\\Grafik\\logo.png");
-            dokument.Alignment = iTextSharp.text.Image.TEXTWRAP;
-            dokument.Alignment = iTextSharp.text.Element.ALIGN_CENTER;
-            doc.Add(dokument);
+            iTextSharp.text.Image logo = iTextSharp.text.Image.GetInstance(AppDomain.CurrentDomain.BaseDirectory + "\\Grafik\\logo.png");
+            logo.Alignment = iTextSharp.text.Image.TEXTWRAP;
+            logo.Alignment = iTextSharp.text.Element.ALIGN_CENTER;
+            doc.Add(logo);
 
             XMLWorkerHelper helper = XMLWorkerHelper.GetInstance();
             TextReader reader = new StringReader(sbHTML.ToString());
