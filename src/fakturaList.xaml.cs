@@ -210,15 +210,15 @@ namespace LanbeRel.Menu
             // The popup controls belong to the UI thread, so every update from this thread goes
             // through Dispatcher.Invoke.
             printText.Dispatcher.Invoke(()=> { printText.Content = "Udskriver... 1/" + list.Count;});
-            foreach (var tblFaktura in list)
+            foreach (var faktura in list)
             {
                 
                 // A missing PDF is skipped but still counted, so the progress bar always reaches
                 // 100%.
-                if (File.Exists(GetDropBoxPath() + "\\E&P\\Faktura\\" + tblFaktura.fldFaktura))
+                if (File.Exists(GetDropBoxPath() + "\\E&P\\Faktura\\" + faktura.fldFaktura))
                 {
-                    viewer.LoadFromFile(GetDropBoxPath() + "\\E&P\\Faktura\\" + tblFaktura.fldFaktura);
-                    viewer.PrintDialog = (PrintDialog)dialog;
+                    viewer.LoadFromFile(GetDropBoxPath() + "\\E&P\\Faktura\\" + faktura.fldFaktura);
+                    viewer.PrintDialog = dialog;
                     dialog.PrintDocument(viewer.PrintDocument.DocumentPaginator, "Print Document");
                 }
 
@@ -228,7 +228,7 @@ namespace LanbeRel.Menu
                     printText.Dispatcher.Invoke(() => { printText.Content = "Udskriver... " + i + "/" + list.Count; });
 
                     // Percent done, e.g. i=3 of 12 gives 25.
-                    printBar.Dispatcher.Invoke(() => { printBar.Value = (int)(((float)i / (float)list.Count) * 100);});
+                    printBar.Dispatcher.Invoke(() => { printBar.Value = (int)(((float)i / list.Count) * 100);});
                 }
                 catch (Exception)
                 {
