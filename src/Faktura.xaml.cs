@@ -28,11 +28,8 @@ namespace LanbeRel.Menu
         {
             InitializeComponent();
 
-            CarFactory carFactory;
-            FakturaFactory fakturaFactory;
-
-            carFactory = new CarFactory();
-            fakturaFactory = new FakturaFactory();
+            CarFactory carFactory = new CarFactory();
+            FakturaFactory fakturaFactory = new FakturaFactory();
 
             // A carId above zero means a car was chosen on an earlier screen.
             if (staticData.carId > 0)
@@ -44,8 +41,7 @@ namespace LanbeRel.Menu
                 txtCar.Text = "";
             }
 
-            tblCustomer customer;
-            customer = new Repo<tblCustomer>().Get(staticData.customerId);
+            tblCustomer customer = new Repo<tblCustomer>().Get(staticData.customerId);
             txtName.Text = customer.fldName;
             txtAddress.Text=customer.fldAddress;
             txtPostal.Text=customer.fldPostalCity;
@@ -182,8 +178,7 @@ namespace LanbeRel.Menu
                     // "ingen valgt" (rb_0) has no car, so it clears the car as the constructor does.
                     if (staticData.carId > 0)
                     {
-                        CarFactory carFactory;
-                        carFactory = new CarFactory();
+                        CarFactory carFactory = new CarFactory();
                         txtCar.Text = carFactory.Get(staticData.carId).fldRegistration;
                     }
                     else
@@ -557,16 +552,12 @@ namespace LanbeRel.Menu
             if (!File.Exists(dropboxDataFile))
                 return Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
 
-            byte[] dropboxPathByteArray;
-            string dropboxPath;
             string[] allLinesOfDropboxSettingFile = File.ReadAllLines(dropboxDataFile);
 
             // The second line of host.db holds the folder path as Base64 text, which is decoded as
             // UTF-8. A file with fewer than two lines throws here.
-            dropboxPathByteArray = Convert.FromBase64String(allLinesOfDropboxSettingFile[1]);
-            dropboxPath = System.Text.Encoding.UTF8.GetString(dropboxPathByteArray);
-
-            return dropboxPath;
+            byte[] dropboxPathByteArray = Convert.FromBase64String(allLinesOfDropboxSettingFile[1]);
+            return System.Text.Encoding.UTF8.GetString(dropboxPathByteArray);
         }
 
         private void btnGem_Click(object sender, RoutedEventArgs e)

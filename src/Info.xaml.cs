@@ -13,8 +13,7 @@ namespace LanbeRel.Menu
         {
             InitializeComponent();
 
-            tblCustomer customer;
-            customer = new Repo<tblCustomer>().Get(staticData.customerId);
+            tblCustomer customer = new Repo<tblCustomer>().Get(staticData.customerId);
             txtName.Text = customer.fldName;
             txtAddress.Text = customer.fldAddress;
             txtPostal.Text = customer.fldPostalCity;

@@ -184,8 +184,7 @@ namespace LanbeRel.Menu
         {
             string RoamingAppFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             string LocalAppFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            string dbPath;
-            dbPath = Path.Combine(RoamingAppFolder, "Dropbox\\host.db");
+            string dbPath = Path.Combine(RoamingAppFolder, "Dropbox\\host.db");
             if (File.Exists(dbPath) == false)
             {
                 dbPath = Path.Combine(LocalAppFolder, "Dropbox\\host.db");
@@ -197,8 +196,7 @@ namespace LanbeRel.Menu
             // The second line of host.db holds the folder path as Base64 of UTF-8 text. Returns
             // the Documents folder, as Faktura does, when host.db exists in neither AppData folder.
             byte[] data = Convert.FromBase64String(File.ReadAllLines(dbPath)[1]);
-            string path = Encoding.UTF8.GetString(data);
-            return path;
+            return Encoding.UTF8.GetString(data);
         }
 
         private void PrintFakturas(List<tblFaktura> list)
